@@ -1,3 +1,4 @@
+using JigsawGenerator;
 using UnityEngine;
 using System.Collections.Generic;
 using LibTessDotNet;
