@@ -249,6 +249,8 @@ public class AdOffer : MonoBehaviour {
 	public void DeclineOffer()
 	{
 		Debug.Log("[AdOffer] Declined: " + this.offerUniqueName);
+		// Counted for the frequency gate in CheckOffer.
+		PlayerPrefs.SetInt(this.offerUniqueName + "declines", PlayerPrefs.GetInt(this.offerUniqueName + "declines") + 1);
 		foreach(EventDelegate e in this.onOfferDeclined)
 		{
 			e.Execute();

@@ -775,9 +775,8 @@ public class JigsawPieceCreator : MonoBehaviour
 		while (i < frames) {
 			yield return new WaitForEndOfFrame();
 			Vector3 pos = transform.position;
-			// Ends at (frames-1)/frames, so the final position is close to the target but not
-			// exactly on it.
-			pos.y = Mathf.Lerp (start, targetY, (((float)i) / ((float)frames)));
+			// The last frame lerps by frames/frames, so the camera lands on the target.
+			pos.y = Mathf.Lerp (start, targetY, (((float)(i + 1)) / ((float)frames)));
 			transform.position = pos;
 			i++;
 		}
@@ -789,7 +788,7 @@ public class JigsawPieceCreator : MonoBehaviour
 		while (i < frames) {
 			yield return new WaitForEndOfFrame();
 			Vector3 pos = transform.position;
-			pos.x = Mathf.Lerp (start, targetX, (((float)i) / ((float)frames)));
+			pos.x = Mathf.Lerp (start, targetX, (((float)(i + 1)) / ((float)frames)));
 			transform.position = pos;
 			i++;
 		}

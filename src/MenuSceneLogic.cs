@@ -47,6 +47,7 @@ public class MenuSceneLogic : MonoBehaviour
 		}
 		
 		GameSettings.saveId = 0;
+		GameSettings.jigsawSeed = 0;
 		CurrentInstance = this;
 		// Options default to on the first time the menu runs.
 		if(!PlayerPrefs.HasKey("coins"))
@@ -101,8 +102,8 @@ public class MenuSceneLogic : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Awake runs before Start, so the music pref may not exist yet on first launch and reads as 0,
-	/// muting the music.
+	/// Awake runs before Start writes the defaults, so the music pref is read with Start's default
+	/// of 1.
 	/// </summary>
 	void Awake()
 	{
@@ -117,7 +118,7 @@ public class MenuSceneLogic : MonoBehaviour
 					StartCoroutine(__LoadMusic());
 				}
 				
-				source.mute = PlayerPrefs.GetInt("music") == 0;
+				source.mute = PlayerPrefs.GetInt("music", 1) == 0;
 			}
 		}
 		

@@ -46,10 +46,12 @@ public class SimpleYaml
                     else
                         stack.Pop();
                 }
-                // Stack.ToArray lists the innermost section first, so nested names join in reverse
-                // order. A repeated key throws from Add.
+                // Stack.ToArray lists the innermost section first, so it is reversed to join the
+                // outermost first. A repeated key throws from Add.
+                string[] sections = stack.ToArray();
+                Array.Reverse(sections);
                 if (stack.Count > 0)
-                    values.Add(string.Join(".", stack.ToArray()) + "." + key.Trim(), value.Trim());
+                    values.Add(string.Join(".", sections) + "." + key.Trim(), value.Trim());
                 else
                     values.Add(key.Trim(), value.Trim());
             }

@@ -210,7 +210,8 @@ namespace JigsawHost
 			// The tray: a strip along the bottom of a second camera's view, far from the board.
 			var guiCamera = Add<Camera>("GUI Camera", null, 0, -100, -10);
 			Box("Tray", null, 0, -104.77f, 0, new Vector3(15.4f, 2f, 0.1f), 10);
-			var tray = Add<PieceTray>("Piece Tray", null, -7.7f, -104.77f, 0);
+			// The tray pulls its slide back to -2, so its left end sits 2 units inside the view.
+			var tray = Add<PieceTray>("Piece Tray", null, -5.7f, -104.77f, 0);
 			tray.guiCamera = guiCamera;
 			tray.addArrow = Make("Add Arrow", tray);
 
@@ -237,7 +238,6 @@ namespace JigsawHost
 			multiplier.ScoreLabel = Add<UILabel>("Score", multiplier);
 			multiplier.AcceptLabel = Add<UILabel>("Accept", multiplier);
 			multiplier.DeclineLabel = Add<UILabel>("Decline", multiplier);
-			Button("Collect 10x", multiplier, Call(multiplier, "AcceptOffer"));
 			winMenu.SetActive(false);
 
 			var successOffer = Add<AdOpportunity>("Success Offer");
@@ -248,6 +248,7 @@ namespace JigsawHost
 			var success = successOffer.gameObject.AddComponent<SuccessOffer>();
 			success.offerUniqueName = "success";
 			successOffer.waterfall = new AdOffer[] { levelMultiplier, success };
+			Button("Collect 10x", multiplier, Call(successOffer, "AcceptCurrentOffer"));
 
 			var creator = Add<JigsawPieceCreator>("Puzzle");
 			creator.materials = new[] { new Material { name = "Picture" } };

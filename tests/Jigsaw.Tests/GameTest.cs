@@ -12,9 +12,15 @@ namespace Jigsaw.Tests
 	public abstract class GameTest : IDisposable
 	{
 		protected readonly string saves = Path.Combine(Path.GetTempPath(), "jigsaw-test-" + Guid.NewGuid());
+		readonly StringWriter log = new StringWriter();
+		readonly TextWriter console = Console.Out;
+
+		/// <summary>What the game logged since the test began.</summary>
+		protected string Log { get { return log.ToString(); } }
 
 		protected GameTest()
 		{
+			Console.SetOut(log);
 			Engine.Reset();
 			Directory.CreateDirectory(saves);
 			Application.persistentDataPath = saves;
@@ -34,6 +40,7 @@ namespace Jigsaw.Tests
 
 		public void Dispose()
 		{
+			Console.SetOut(console);
 			Engine.Reset();
 			Directory.Delete(saves, true);
 		}
@@ -52,6 +59,32 @@ namespace Jigsaw.Tests
 			var found = GameObject.Find(name);
 			Assert.True(found != null, "no active " + name);
 			return found.GetComponent<T>();
+		}
+
+		/// <summary>The mouse goes down at one screen point, moves to the other over some frames, and comes up.</summary>
+		protected static void Drag(Vector3 from, Vector3 to, int frames = 6)
+		{
+			Input.mousePosition = from;
+			Input.SetMouseButton(0, true);
+			Engine.Frames(3);
+			for (var i = 1; i <= frames; i++)
+			{
+				Input.mousePosition = Vector3.Lerp(from, to, (float)i / frames);
+				Engine.Frame();
+			}
+			Input.SetMouseButton(0, false);
+			Engine.Frame();
+		}
+
+		protected static Vector3 Screen(Vector3 world, Camera camera = null)
+		{
+			var point = (camera ?? Camera.main).WorldToScreenPoint(world);
+			return new Vector3(point.x, point.y, 0);
+		}
+
+		protected static void Near(Vector3 expected, Vector3 actual)
+		{
+			Assert.True((expected - actual).magnitude < 1e-3f, "expected " + expected + ", got " + actual);
 		}
 
 		protected static void NoErrors()
