@@ -305,8 +305,8 @@ namespace JigsawHost
 			resume.MenuLogic = logic;
 			logic.LoadCallback = resume;
 			var slideIn = Box("Slide In", logic.PlayMenu, 0, -1, 0, size).gameObject.AddComponent<Tweener>();
-			slideIn.ObjectToMove = logic.GameTitle;
-			slideIn.FinalPosition = new Vector3(0, 3, 0);
+			slideIn.ObjectToMove = Make("Banner", null, 8, 3).transform;
+			slideIn.FinalPosition = new Vector3(3, 3, 0);
 			Box("Edges", logic.PlayMenu, 0, -2, 0, size).gameObject.AddComponent<ToggleButton>().GlobalBool = "edges";
 			var titleA = Box("Title A", logic.PlayMenu, -2, -2, 0, size).gameObject.AddComponent<StringSettingSetter>();
 			titleA.GlobalString = "title";
