@@ -298,6 +298,8 @@ namespace UnityEngine
 	{
 		public Keyframe[] keys;
 
+		public AnimationCurve() : this(new Keyframe[0]) { }
+
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
 		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
