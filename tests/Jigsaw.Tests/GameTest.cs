@@ -36,6 +36,7 @@ namespace Jigsaw.Tests
 			GameSettings.liveDefinition = "";
 			GameSettings.pieceWidth = 4;
 			GameSettings.pieceHeight = 3;
+			GameSettings.enableTilt = true;
 		}
 
 		public void Dispose()

@@ -222,6 +222,12 @@ namespace Jigsaw.Tests
 			ads.adsorbOnHelperRewardedAdReady(null);
 			Run("click Get Coins Button");
 			Assert.Equal(510, PlayerPrefs.GetInt("coins"));
+
+			var success = JigsawHost.Levels.Add<SuccessOffer>("Success");
+			success.reward = 3;
+			success.CheckOffer();
+			success.AcceptOffer();
+			Assert.Equal(513, PlayerPrefs.GetInt("coins"));
 		}
 
 		[Fact]
@@ -235,6 +241,16 @@ namespace Jigsaw.Tests
 			Run("click Watch");
 			Assert.Equal(50000, PlayerPrefs.GetInt("coins"));
 
+			// A declined helper cascades to the neutral offer, which pays its own reward.
+			var helper = Find<HelperOffer>("Coin Offer");
+			helper.cascadeOnDecline = true;
+			offer.CheckOffer();
+			offer.DeclineCurrentOffer();
+			Assert.Contains("Available: neutral", Log);
+			Find<NeutralOffer>("Coin Offer").reward = 7;
+			offer.AcceptCurrentOffer();
+			Assert.Equal(50007, PlayerPrefs.GetInt("coins"));
+
 			AdLogic.HelperRewardAvailable = AdLogic.NeutralRewardAvailable = false;
 			offer.CheckOffer();
 			Assert.Contains("Available: achievement", Log);
@@ -242,7 +258,7 @@ namespace Jigsaw.Tests
 			Assert.Contains("achievement offer_wall", Log);
 
 			Run("click Free Coins Button", "click Free Coins Button");
-			Assert.Equal(150000, PlayerPrefs.GetInt("coins"));
+			Assert.Equal(150007, PlayerPrefs.GetInt("coins"));
 			Run("click Offer Wall Button", "click Email Button");
 			Assert.Equal(2, Log.Split("achievement offer_wall").Length - 1);
 			Assert.Contains("newsletter", Log);

@@ -158,8 +158,19 @@ namespace Jigsaw.Tests
 			Engine.Frames(130);
 			Assert.Equal("+75 coins", Find<TextMesh>("Coin Text").text);
 
+			// A held 3D piece tilts with its motion while tilting is on, and lands level.
 			var away = pieces.First(p => p.gameObject.layer == 10);
-			DropFromTray(away, new Vector2(-1f, 1.5f));
+			Input.mousePosition = Screen(away.transform.position, GuiCamera());
+			Input.SetMouseButton(0, true);
+			Engine.Frames(3);
+			Input.mousePosition = Screen(new Vector3(-1.5f, 1f, 0.05f));
+			Engine.Frames(2);
+			Input.mousePosition = Screen(new Vector3(-1f, 1.5f, 0.05f));
+			Engine.Frame();
+			Assert.True(Quaternion.Angle(Quaternion.identity, away.transform.localRotation) > 1);
+			Input.SetMouseButton(0, false);
+			Engine.Frame();
+			Assert.Equal(0f, Quaternion.Angle(Quaternion.identity, away.transform.localRotation), 3);
 			Near(new Vector2(-1f, 1.5f), (Vector2)away.transform.position);
 			// Dropped over the frame's edge, it is kept within the board.
 			Drag(Screen(away.transform.position), Screen(new Vector3(-2.3f, 1.5f, 0.05f)));
