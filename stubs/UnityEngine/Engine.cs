@@ -280,13 +280,20 @@ namespace UnityEngine
 		{
 			foreach (var comp in components.ToArray())
 			{
-				if (!(comp is Renderer r) || r.destroyed) continue;
+				if (!(comp is Renderer r) || r.destroyed || !Listens(r.gameObject)) continue;
 				var seen = r.enabled && r.gameObject.activeInHierarchy && Camera.SeenByAny(r.bounds.center);
 				visible.TryGetValue(r, out var was);
 				if (seen == was) continue;
 				visible[r] = seen;
 				SendAll(r.gameObject, seen ? "OnBecameVisible" : "OnBecameInvisible");
 			}
+		}
+
+		static bool Listens(GameObject go)
+		{
+			foreach (var comp in go.components)
+				if (comp is MonoBehaviour && (FindMethod(comp.GetType(), "OnBecameVisible") != null || FindMethod(comp.GetType(), "OnBecameInvisible") != null)) return true;
+			return false;
 		}
 
 		static void DestroyNow(Object obj)
