@@ -207,9 +207,9 @@ namespace UnityEngine
 				catch (Exception e)
 				{
 					Debug.LogError(e.ToString());
-					moved = false;
 					r.stack.Clear();
-					r.stack.Push(top);
+					r.done = r.handle.finished = true;
+					return;
 				}
 				if (!moved)
 				{
