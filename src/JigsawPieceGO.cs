@@ -15,7 +15,6 @@ public class JigsawPieceGO : MonoBehaviour
 	public float maxTilt = 25f;
 
 	JigsawPiece piece;
-	Vector2 boardPosition;
 	bool is3d;
 	Bounds bounds;
 	/// <summary>True from PickUp to Drop or to a join.</summary>
@@ -27,10 +26,9 @@ public class JigsawPieceGO : MonoBehaviour
 		return this;
 	}
 
-	/// <summary>x and y are the piece's centre on the board, where it fits.</summary>
+	/// <summary>Keeps the piece's shape; x and y, its centre on the board, are already its local position.</summary>
 	public JigsawPieceGO setPiece(JigsawPiece piece, float x, float y) {
 		this.piece = piece;
-		boardPosition = new Vector2(x, y);
 		return this;
 	}
 

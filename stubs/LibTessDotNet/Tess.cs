@@ -29,7 +29,8 @@ namespace LibTessDotNet
 		{
 			var points = contour.ConvertAll(v => new Vector2(v.Position.X, v.Position.Y)).ToArray();
 			var triangles = new Triangulator(points).Triangulate();
-			if (Math.Abs(TriangleArea(points, triangles) - Math.Abs(Area(points))) > 1e-4 * Math.Abs(Area(points)))
+			var area = Math.Abs(Area(points));
+			if (Math.Abs(TriangleArea(points, triangles) - area) > 1e-4 * area)
 				triangles = EarClip(points);
 			Vertices = contour.ToArray();
 			Elements = triangles;

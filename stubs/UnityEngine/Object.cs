@@ -37,8 +37,6 @@ namespace UnityEngine
 			if (!IsNull(obj)) Engine.destroyQueue.Add(obj);
 		}
 
-		public static void DontDestroyOnLoad(Object obj) { }
-
 		/// <summary>Copies the object's whole hierarchy and answers the copy of what was given.</summary>
 		public static Object Instantiate(Object original)
 		{

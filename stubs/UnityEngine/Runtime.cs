@@ -169,8 +169,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isDone { get { return true; } }
-
 		public Texture2D texture
 		{
 			get

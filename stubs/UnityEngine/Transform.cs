@@ -82,8 +82,6 @@ namespace UnityEngine
 
 		public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
 
-		public Vector3 forward { get { return rotation * Vector3.forward; } }
-
 		public void LookAt(Transform target, Vector3 worldUp)
 		{
 			rotation = Quaternion.LookRotation(target.position - position, worldUp);
