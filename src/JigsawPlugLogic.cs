@@ -33,7 +33,8 @@ public class JigsawPlugLogic : MonoBehaviour
 
 	/// <summary>
 	/// Moves this plug's group onto the matching plug and merges the two groups flat under the
-	/// other group's root, tagged "compound". Both plugs are used up.
+	/// other group's root, tagged "compound". Both plugs are used up, also when they meet inside
+	/// one group, which is no join.
 	/// </summary>
 	public bool AttemptJoin() {
 		if (matchingPlug == null) {
@@ -42,6 +43,8 @@ public class JigsawPlugLogic : MonoBehaviour
 		var root = Root(this);
 		var otherRoot = Root(matchingPlug);
 		if (root == otherRoot) {
+			Destroy(matchingPlug.gameObject);
+			Destroy(gameObject);
 			return false;
 		}
 		Vector2 gap = matchingPlug.transform.position - transform.position;

@@ -37,6 +37,7 @@ namespace Jigsaw.Tests
 			GameSettings.pieceWidth = 4;
 			GameSettings.pieceHeight = 3;
 			GameSettings.enableTilt = true;
+			MenuSceneLogic.CurrentInstance = null;
 		}
 
 		public void Dispose()

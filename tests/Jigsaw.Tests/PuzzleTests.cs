@@ -31,12 +31,31 @@ namespace Jigsaw.Tests
 			return piece.GetComponentsInChildren<JigsawPlugLogic>()[0].matchingPlug.transform.parent.GetComponent<JigsawPieceGO>();
 		}
 
+		/// <summary>
+		/// Drops every piece of a 2 × 2 puzzle in place, the last closing the loop. A join hands the
+		/// joined piece's plugs to the group's root, piece 0. Each drop comes 2 s after the one
+		/// before, as a player's do.
+		/// </summary>
+		static void PlayAll()
+		{
+			var pieces = Pieces();
+			DropFromTray(pieces[0], Vector2.zero);
+			for (var i = 1; i < 4; i++)
+			{
+				Engine.Frames(120);
+				DropFromTray(pieces[i], FitPoint(pieces[i], pieces[0]));
+			}
+		}
+
 		void StartPuzzle(int width = 4, int height = 3)
 		{
-			GameSettings.pieceWidth = width;
-			GameSettings.pieceHeight = height;
 			PlayerPrefs.SetInt("3d", 1);
 			PlayerPrefs.SetInt("sound", 1);
+			// The game starts in the menu, which the puzzle asks to refresh the coins.
+			Engine.LoadLevel(0);
+			Engine.Frame();
+			GameSettings.pieceWidth = width;
+			GameSettings.pieceHeight = height;
 			Engine.LoadLevel(1);
 			Engine.Frames(60);
 		}
@@ -253,37 +272,33 @@ namespace Jigsaw.Tests
 		[Fact]
 		public void TheLastJoinWinsOncePerSaveId()
 		{
-			StartPuzzle(2, 1);
-			var pieces = Pieces();
-			DropFromTray(pieces[0], Vector2.zero);
-			DropFromTray(pieces[1], FitPoint(pieces[1], pieces[0]));
+			StartPuzzle(2, 2);
+			PlayAll();
 			Engine.Frames(60);
 			Assert.True(GameObject.Find("Win Menu") == null);
-			Engine.Frames(60);
+			Engine.Frames(90);
 			Assert.True(GameObject.Find("Win Menu") != null);
 			Assert.True(GameObject.Find("Star 1") != null);
 			Assert.True(GameObject.Find("Star 2") == null);
-			Assert.Equal(75, PlayerPrefs.GetInt("coins"));
+			Assert.Equal(225, PlayerPrefs.GetInt("coins"));
 			Assert.True(PlayerPrefs.HasKey("completed" + GameSettings.saveId));
-			Assert.Equal(2, PlayerPrefs.GetInt("best" + GameSettings.selectedID));
+			Assert.Equal(4, PlayerPrefs.GetInt("best" + GameSettings.selectedID));
 			Assert.False(File.Exists(Path.Combine(saves, "autosave.ljs")));
 			// The success opportunity shows the multiplier, and collecting it pays ten times the level's coins.
 			Engine.Frames(40);
-			Assert.Equal("Collect 750", Find<UILabel>("Accept").text);
+			Assert.Equal("Collect 2,250", Find<UILabel>("Accept").text);
 			Run("click Collect 10x");
-			Assert.Equal(75 + 750, PlayerPrefs.GetInt("coins"));
+			Assert.Equal(225 + 2250, PlayerPrefs.GetInt("coins"));
 
 			// The same save id pays nothing again.
 			var saveId = GameSettings.saveId;
 			Engine.LoadLevel(1);
 			GameSettings.saveId = saveId;
 			Engine.Frames(60);
-			pieces = Pieces();
-			DropFromTray(pieces[0], Vector2.zero);
-			DropFromTray(pieces[1], FitPoint(pieces[1], pieces[0]));
+			PlayAll();
 			Assert.Equal(-1, GameSettings.currentLevelCoins);
 			Engine.Frames(120);
-			Assert.Equal(75 + 750, PlayerPrefs.GetInt("coins"));
+			Assert.Equal(225 + 2250, PlayerPrefs.GetInt("coins"));
 		}
 
 		[Fact]
