@@ -24,12 +24,14 @@ public class LoadGameButton : MonoBehaviour
 		if (reader.ReadUInt32() != MAGIC)
 		{
 			Debug.LogError("Invalid save file");
+			GameSettings.loadingStream.Close();
 			return;
 		}
 		var version = reader.ReadInt32();
 		if (version > SAVE_VERSION)
 		{
 			Debug.LogError("Save version too high!");
+			GameSettings.loadingStream.Close();
 			return;
 		}
 		GameSettings.Load(reader, version);

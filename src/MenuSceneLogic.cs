@@ -172,7 +172,7 @@ public class MenuSceneLogic : MonoBehaviour
 	public void LoadGame(string file)
 	{
 		Debug.Log (file);		
-		// The stream stays open in GameSettings for the game scene to keep reading; it is not
+		// The stream stays open in GameSettings for the game scene to keep reading; it is
 		// closed when the checks here fail.
 		GameSettings.loadingStream = File.OpenRead(file);
 		var reader = new BinaryReader(GameSettings.loadingStream);
@@ -181,6 +181,7 @@ public class MenuSceneLogic : MonoBehaviour
 		{
 			//invalid save file
 			Debug.LogError("Invalid save file");
+			GameSettings.loadingStream.Close();
 			return;
 		}
 		
@@ -190,6 +191,7 @@ public class MenuSceneLogic : MonoBehaviour
 		if(verison > SAVE_VERSION)
 		{
 			Debug.LogError("Save version too high!");
+			GameSettings.loadingStream.Close();
 			return;
 		}
 		
@@ -273,6 +275,7 @@ public class MenuSceneLogic : MonoBehaviour
 	{
 		GameSettings.selectedID = id;
 		GameSettings.selectedImageDimensions = JigsawLoader.SceneDimensions[id];
+		FindObjectOfType<PieceCountSelector>().OnSliderChanged();
 		GameSettings.liveDefinition = JigsawLoader.LiveDefinitions[id];
 		
 		var filePath = Path.Combine(Application.streamingAssetsPath, "images/" + id.ToString() + ".jpg");

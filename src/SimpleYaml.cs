@@ -29,6 +29,16 @@ public class SimpleYaml
             string value = parts[1].Trim();
             if (key.Trim().Length == 0)
                 continue;
+            // Sections are closed until the key's indent is at least four spaces per open
+            // level.
+            while (stack.Count > 0)
+            {
+                string val = String.Empty.PadRight(stack.Count * 4, ' ');
+                if (key.StartsWith(val))
+                    break;
+                else
+                    stack.Pop();
+            }
             // A key with no value opens a section whose name prefixes later keys.
             if (value.Length == 0)
             {
@@ -36,16 +46,6 @@ public class SimpleYaml
             }
             else
             {
-                // Sections are closed until the key's indent is at least four spaces per open
-                // level.
-                while (stack.Count > 0)
-                {
-                    string val = String.Empty.PadRight(stack.Count * 4, ' ');
-                    if (key.StartsWith(val))
-                        break;
-                    else
-                        stack.Pop();
-                }
                 // Stack.ToArray lists the innermost section first, so it is reversed to join the
                 // outermost first. A repeated key throws from Add.
                 string[] sections = stack.ToArray();

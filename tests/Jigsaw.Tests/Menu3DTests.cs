@@ -67,7 +67,6 @@ namespace Jigsaw.Tests
 			OpenMenu();
 			Run("click Continue");
 			Assert.Contains("Invalid save file", Engine.Errors);
-			GameSettings.loadingStream.Close();
 
 			GameSettings.pieceWidth = 3;
 			GameSettings.pieceHeight = 2;

@@ -157,22 +157,27 @@ namespace Jigsaw.Tests
 		public void ThePieceCountFollowsTheSliderAndThePicture()
 		{
 			OpenMenu();
+			// With no picture chosen yet, the count follows the fallback portrait aspect.
+			Assert.True(GameSettings.pieceHeight > GameSettings.pieceWidth);
+			Run("click Play");
+			Engine.Frames(40);
+			Press(Panels()[0], "Select");
+			Engine.Frames(2);
+			Assert.Equal(7, GameSettings.pieceWidth);
+			Assert.Equal(5, GameSettings.pieceHeight);
+			Assert.True(GameObject.Find("Count Star 2") == null);
+
 			Run("slide Piece Count 0.5");
 			var total = GameSettings.pieceWidth * GameSettings.pieceHeight;
 			Assert.True(total >= Math.Pow(0.5, 2.5) * 700);
-			Assert.True(GameSettings.pieceHeight > GameSettings.pieceWidth);
+			Assert.True(GameSettings.pieceWidth > GameSettings.pieceHeight);
 			Assert.Equal(total + " Pieces", Find<UILabel>("Piece Count Label").text);
 			Assert.True(GameObject.Find("Count Star 2") != null);
 			Assert.True(GameObject.Find("Count Star 3") == null);
 
-			GameSettings.selectedImageDimensions = new Vector2(1024, 768);
-			Run("slide Piece Count 0.3");
-			Assert.True(GameSettings.pieceWidth > GameSettings.pieceHeight);
-			Assert.True(GameObject.Find("Count Star 2") == null);
-
 			GameSettings.partLoaded = new BinaryReader(new MemoryStream());
 			Run("slide Piece Count 0.9");
-			Assert.True(GameSettings.pieceWidth * GameSettings.pieceHeight < 100);
+			Assert.Equal(total, GameSettings.pieceWidth * GameSettings.pieceHeight);
 		}
 
 		[Fact]
@@ -340,14 +345,21 @@ namespace Jigsaw.Tests
 			OpenMenu();
 			Run("click Continue Button");
 			Assert.Contains("Invalid save file", Engine.Errors);
-			GameSettings.loadingStream.Close();
 			WriteSave(saves, "autosave.ljs", version: 3);
 			OpenMenu();
 			Run("click Continue Button");
 			Assert.Contains("Save version too high!", Engine.Errors);
 			Engine.Frames(2);
 			Assert.NotNull(UnityEngine.Object.FindObjectOfType<MenuSceneLogic>());
-			GameSettings.loadingStream.Close();
+
+			// A game started after a refusal writes its autosave.
+			Run("click Play");
+			Engine.Frames(40);
+			Press(Panels()[0], "Select");
+			Run("click Start");
+			Engine.Frames(60);
+			Find<JigsawPieceCreator>("Puzzle").Save();
+			Assert.Equal(2, BitConverter.ToInt32(File.ReadAllBytes(Path.Combine(saves, "autosave.ljs")), 4));
 		}
 
 		[Fact]

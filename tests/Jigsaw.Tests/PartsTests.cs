@@ -118,11 +118,12 @@ namespace Jigsaw.Tests
 		[Fact]
 		public void NestedYamlKeysJoinOutermostFirst()
 		{
-			var yaml = new SimpleYaml("# pack\nname: Angels\nmeta:\n    size:\n        width: 10\n    author: Ann\nlast: 1\n");
+			var yaml = new SimpleYaml("# pack\nname: Angels\nmeta:\n    size:\n        width: 10\n    author: Ann\nlicense:\n    name: B\nlast: 1\n");
 			Assert.Equal("10", yaml.values["meta.size.width"]);
 			Assert.Equal("Ann", yaml.values["meta.author"]);
+			Assert.Equal("B", yaml.values["license.name"]);
 			Assert.Equal("1", yaml.values["last"]);
-			Assert.Equal(4, yaml.values.Count);
+			Assert.Equal(5, yaml.values.Count);
 		}
 
 		[Fact]
