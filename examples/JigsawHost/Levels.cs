@@ -139,9 +139,9 @@ namespace JigsawHost
 			piece.gameObject.AddComponent<MeshFilter>();
 			logic.PiecePreview = piece.gameObject.AddComponent<MeshRenderer>();
 			piece.sideMats = SideMaterials();
-			piece.rotationSlider = preview.slider = Slider("Rotation", edgeStyle, GameSettings.rotation / piece.maxRotation);
-			piece.displacementSlider = Slider("Displacement", edgeStyle, GameSettings.displacement / piece.maxDisplacement);
-			piece.tabsSlider = Slider("Tabs", edgeStyle, GameSettings.tabStyle / 6f);
+			piece.rotationSlider = preview.slider = Slider("Rotation", edgeStyle, 0.6003258f);
+			piece.displacementSlider = Slider("Displacement", edgeStyle, 0.583344f);
+			piece.tabsSlider = Slider("Tabs", edgeStyle, 1f);
 			piece.sideMatSlider = Slider("Edge Material", edgeStyle, 0.5f);
 			Button("Start", setup, Call(logic, "StartGame"));
 
@@ -325,9 +325,9 @@ namespace JigsawHost
 			logic.PieceCreator = piece;
 			var stage = Box("Stage", logic.PieceStyle, 0, 0, 0.5f, new Vector3(40, 40, 0.1f)).gameObject;
 			stage.SetActive(false);
-			piece.rotationSlider = Knob("Rotation", logic.PieceStyle, 1, 0, 1.2f, GameSettings.rotation / 1.2f, mainCamera, stage);
-			piece.displacementSlider = Knob("Displacement", logic.PieceStyle, 0, 0, 0.2f, GameSettings.displacement / 0.2f, mainCamera, stage);
-			piece.tabsSlider = Knob("Tabs", logic.PieceStyle, -1, 0, 6, GameSettings.tabStyle / 6f, mainCamera, stage);
+			piece.rotationSlider = Knob("Rotation", logic.PieceStyle, 1, 0, 1.2f, 0.6003258f, mainCamera, stage);
+			piece.displacementSlider = Knob("Displacement", logic.PieceStyle, 0, 0, 0.2f, 0.583344f, mainCamera, stage);
+			piece.tabsSlider = Knob("Tabs", logic.PieceStyle, -1, 0, 6, 1f, mainCamera, stage);
 			piece.sideMatSlider = Knob("Edge Material", logic.PieceStyle, -2, 0, 1, 0.5f, mainCamera, stage);
 
 			var wave = Add<WaveMove>("Cloud", null, 0, 5, 5);

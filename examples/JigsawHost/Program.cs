@@ -3,6 +3,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 namespace JigsawHost
@@ -83,9 +84,15 @@ namespace JigsawHost
 			return float.Parse(text, CultureInfo.InvariantCulture);
 		}
 
+		/// <summary>The first active object of a name, or with "NAME #N" the N-th, in the order the level made them.</summary>
 		static GameObject Named(string name)
 		{
-			var found = GameObject.Find(name);
+			var wanted = name;
+			var index = 1;
+			var mark = name.LastIndexOf(" #", StringComparison.Ordinal);
+			if (mark >= 0 && int.TryParse(name.Substring(mark + 2), out index)) wanted = name.Substring(0, mark);
+			else index = 1;
+			var found = UnityEngine.Object.FindObjectsOfType<GameObject>().Where(o => o.name == wanted).Skip(index - 1).FirstOrDefault();
 			if (found == null) Console.WriteLine("No active object named " + name);
 			return found;
 		}
