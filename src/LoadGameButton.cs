@@ -7,9 +7,6 @@ using System.IO;
 /// </summary>
 public class LoadGameButton : MonoBehaviour
 {
-	private const uint MAGIC = 0x75256533;
-	private const int SAVE_VERSION = 2;
-
 	public SingleMenuLogic MenuLogic;
 
 	bool continueLoading;
@@ -17,24 +14,8 @@ public class LoadGameButton : MonoBehaviour
 	void OnMouseUpAsButton()
 	{
 		var file = Application.persistentDataPath + "/autosave.ljs";
-		if (!File.Exists(file))
+		if (!File.Exists(file) || !MenuSceneLogic.OpenSave(file))
 			return;
-		GameSettings.loadingStream = File.OpenRead(file);
-		var reader = new BinaryReader(GameSettings.loadingStream);
-		if (reader.ReadUInt32() != MAGIC)
-		{
-			Debug.LogError("Invalid save file");
-			GameSettings.loadingStream.Close();
-			return;
-		}
-		var version = reader.ReadInt32();
-		if (version > SAVE_VERSION)
-		{
-			Debug.LogError("Save version too high!");
-			GameSettings.loadingStream.Close();
-			return;
-		}
-		GameSettings.Load(reader, version);
 		continueLoading = true;
 		MenuLogic.SelectGameImage(GameSettings.selectedID);
 	}

@@ -172,6 +172,20 @@ public class MenuSceneLogic : MonoBehaviour
 	public void LoadGame(string file)
 	{
 		Debug.Log (file);		
+		if(!OpenSave(file))
+			return;
+		
+		// Starting the game waits until the picture has loaded, in __LoadPreviewImage.
+		BootGameOnceLoaded = true;
+		SelectGameImage(GameSettings.selectedID);
+	}
+	
+	/// <summary>
+	/// Opens a save and reads its settings, or refuses it and answers false. The 3D menu's
+	/// LoadGameButton opens the autosave through it too.
+	/// </summary>
+	public static bool OpenSave(string file)
+	{
 		// The stream stays open in GameSettings for the game scene to keep reading; it is
 		// closed when the checks here fail.
 		GameSettings.loadingStream = File.OpenRead(file);
@@ -182,7 +196,7 @@ public class MenuSceneLogic : MonoBehaviour
 			//invalid save file
 			Debug.LogError("Invalid save file");
 			GameSettings.loadingStream.Close();
-			return;
+			return false;
 		}
 		
 		var verison = reader.ReadInt32();
@@ -192,14 +206,11 @@ public class MenuSceneLogic : MonoBehaviour
 		{
 			Debug.LogError("Save version too high!");
 			GameSettings.loadingStream.Close();
-			return;
+			return false;
 		}
 		
 		GameSettings.Load (reader, verison);
-		
-		// Starting the game waits until the picture has loaded, in __LoadPreviewImage.
-		BootGameOnceLoaded = true;
-		SelectGameImage(GameSettings.selectedID);
+		return true;
 	}
 	
 	public void UpdateOptions()
