@@ -88,7 +88,7 @@ namespace JigsawHost
 		static GameObject Named(string name)
 		{
 			var wanted = name;
-			var index = 1;
+			int index;
 			var mark = name.LastIndexOf(" #", StringComparison.Ordinal);
 			if (mark >= 0 && int.TryParse(name.Substring(mark + 2), out index)) wanted = name.Substring(0, mark);
 			else index = 1;
