@@ -170,7 +170,7 @@ public class TransitionAnim : MonoBehaviour {
 	/// Sorts by descending local y, so the highest piece comes first.
 	/// </summary>
 	static int compare(YPositionSortable a, YPositionSortable b) {
-		return a.yPosition < b.yPosition ? 1 : -1;
+		return b.yPosition.CompareTo(a.yPosition);
 	}
 
 	// Update is called once per frame

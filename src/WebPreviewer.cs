@@ -38,8 +38,8 @@ public class WebPreviewer : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Returns a comma-joined list of child names starting with "Live". With no such child, Length
-	/// - 1 is -1 and Substring throws.
+	/// Returns a comma-joined list of child names starting with "Live", or an empty string when there
+	/// is none.
 	/// </summary>
 	public string getEffects()
 	{
@@ -50,7 +50,7 @@ public class WebPreviewer : MonoBehaviour
 			if (child.name.StartsWith("Live"))
 				r += child.name + ",";
 		}
-		return r.Substring(0, r.Length - 1);
+		return r.Length == 0 ? r : r.Substring(0, r.Length - 1);
 	}
 
 	public IEnumerator LoadImage(string path, float width, float height)

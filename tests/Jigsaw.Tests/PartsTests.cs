@@ -168,6 +168,9 @@ namespace Jigsaw.Tests
 			Assert.True(camera.gameObject.activeSelf);
 			Assert.Equal(16f / 9f, camera.aspect, 4);
 			Near(new Vector3(160f / 9f, 10, 10), previewer.transform.localScale);
+
+			previewer.LiveCamera = Levels.Add<Camera>("Plain Camera");
+			Assert.Equal("", previewer.getEffects());
 		}
 
 		[Fact]
@@ -181,6 +184,12 @@ namespace Jigsaw.Tests
 			Engine.Frames(40);
 			Assert.True(called);
 			Near(new Vector3(1, 1, 0), Find<Transform>("Tile 3").localPosition);
+
+			var row = Levels.Make("Row");
+			for (var i = 0; i < 17; i++) Levels.Make("Cell " + i, row, i);
+			row.AddComponent<TransitionAnim>();
+			Engine.Frames(60);
+			Assert.True(GameObject.Find("Cell 16") == null);
 
 			Engine.LoadLevel(1);
 			Find<GameFeatures>("Features").ShowTransitions = false;
