@@ -15,8 +15,8 @@ public class SceneSelector : MonoBehaviour
     public void SetupThumbs()
     {
         int imageCount = JigsawLoader.SceneDimensions.Length;
-        // Rounds up so a partial last row counts, e.g. 17 images at 4 per row give 5 rows.
-        int rows = Mathf.CeilToInt(imageCount / (float)(thumbnailsPerRow));
+        // Rounds up so a partial last row counts, e.g. 15 shown images at 4 per row give 4 rows.
+        int rows = Mathf.CeilToInt(Mathf.Min(imageCount, maxImages) / (float)(thumbnailsPerRow));
         float fRows = 1;
         if (GameFeatures.instance != null && GameFeatures.instance.MenuVerticalCentering)
         {

@@ -20,11 +20,11 @@ public class SimpleYaml
                 continue;
             if (line.Trim().StartsWith("#"))
                 continue;
-            // Only lines holding a colon are read; the value is the text between the first and
-            // second colon.
+            // Only lines holding a colon are read; the value is all the text after the first
+            // colon.
             if (!line.Contains(":"))
                 continue;
-            string[] parts = line.Split(':');
+            string[] parts = line.Split(new char[] { ':' }, 2);
             string key = parts[0];
             string value = parts[1].Trim();
             if (key.Trim().Length == 0)
