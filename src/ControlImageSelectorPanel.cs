@@ -83,6 +83,12 @@ public class ControlImageSelectorPanel : MonoBehaviour {
 		selector.Selected(sceneId);
 	}
 	
+	// Each panel made its own thumbnail texture, so it goes with the panel.
+	void OnDestroy()
+	{
+		Destroy(ImageTexture.mainTexture);
+	}
+	
 	IEnumerator LoadThumbnail(int id)
 	{
 		var filePath = Path.Combine(Application.streamingAssetsPath, "thumbs/" + id.ToString() + ".jpg");

@@ -296,6 +296,7 @@ public class MenuSceneLogic : MonoBehaviour
 			var www = new WWW(filePath);
 			yield return www;
 		
+			Destroy(GameSettings.selectedTexture);
 			GameSettings.selectedTexture = www.texture;
 		}
 		else
@@ -306,6 +307,7 @@ public class MenuSceneLogic : MonoBehaviour
 			newTex.LoadImage(imageBytes);
 			imageBytes = null;
 		
+			Destroy(GameSettings.selectedTexture);
 			GameSettings.selectedTexture = newTex;
 		}
 		

@@ -136,6 +136,7 @@ public class SingleMenuLogic : MonoBehaviour
         {
             WWW www = new WWW(filePath);
             yield return www;
+            Destroy(GameSettings.selectedTexture);
             GameSettings.selectedTexture = www.texture;
         }
         else
@@ -145,6 +146,7 @@ public class SingleMenuLogic : MonoBehaviour
             Texture2D newTex = new Texture2D(1024, 1024);
             newTex.LoadImage(imageBytes);
             imageBytes = null;
+            Destroy(GameSettings.selectedTexture);
             GameSettings.selectedTexture = newTex;
         }
         GameSettings.selectedTexture.anisoLevel = 3;

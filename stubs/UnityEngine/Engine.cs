@@ -304,12 +304,12 @@ namespace UnityEngine
 				DestroyHierarchy(go);
 				if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform);
 			}
-			else
+			else if (obj is Component comp)
 			{
-				var comp = (Component)obj;
 				DestroyComponent(comp);
 				comp.gameObject.components.Remove(comp);
 			}
+			else obj.destroyed = true;
 		}
 
 		static void DestroyHierarchy(GameObject go)
