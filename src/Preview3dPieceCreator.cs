@@ -120,126 +120,126 @@ public class Preview3dPieceCreator : MonoBehaviour {
                 break;
         }
         
-        float accuracy = 3f, step_width = 3;
+        float gridWidth = 3f, gridHeight = 3;
         // The grid matches the 3x3 layout and 3-unit size used for the UV divisors below.
-        JigsawGrid grid = new JigsawGrid(3, 3, 3f, 3f, rotation, displacement, 1 << 2);
+        JigsawGrid grid = new JigsawGrid(3, 3, gridWidth, gridHeight, rotation, displacement, 1 << 2);
         
         int plugsmooth = plugSmoothness;
         // Index of the plug point near the middle of each plug, e.g. 6 steps give 3.
         int plugsmoothM = Mathf.RoundToInt((float)plugsmooth / 2);
         // Parameter step along the plug, so i*st walks 0..1 in plugsmooth+1 points.
         float st = 1 / (float) plugsmooth;
-        float dicmp = 0;
+        float pieceStep = 0;
         
               JigsawPiece p = grid.pieces[4];//Center piece of the 3x3 grid
         
                 List<Vector2> points = new List<Vector2>();
-                        List<Vector3> old_points_to_shift = new List<Vector3>();
+                        List<Vector3> connectors = new List<Vector3>();
                     // The outline is walked bottom, right, top, left; this order must stay a
                     // single closed loop for the tessellator.
-                    points.Add(new Vector2((float) p.bottom.side.lerp(1).x, (float) p.bottom.side.lerp(1).y));
+                    points.Add(p.bottom.side.lerp(1));
                     if(p.bottom.plug != null) {
                         // Splits the stretch from plug end to corner into sideSmoothness equal
                         // steps, e.g. plugEnd 0.7 and 2 steps give 0.15.
-                        dicmp = (1 - p.bottom.plugEnd) / (float)sideSmoothness;
-                        float time = 1 - dicmp;
+                        pieceStep = (1 - p.bottom.plugEnd) / sideSmoothness;
+                        float time = 1 - pieceStep;
                         for(int i = 0; i < sideSmoothness; i++) {
-                            points.Add(new Vector2((float) p.bottom.side.lerp(time).x, (float) p.bottom.side.lerp(time).y));
-                            time -= dicmp;
+                            points.Add(p.bottom.side.lerp(time));
+                            time -= pieceStep;
                         }
                         // Bottom and right are walked from 1 down to 0 while top and left go 0 up
                         // to 1, keeping a single winding direction.
                         for(int i = plugsmooth; i >= 0; i--) {
                             if(i == plugsmoothM) {
                         Vector2 npv = p.bottom.plug.lerp(i * st);
-                                old_points_to_shift.Add(new Vector3(npv.x, npv.y));
+                                connectors.Add(new Vector3(npv.x, npv.y));
                                 points.Add(npv);
                             }else {
                                 points.Add(p.bottom.plug.lerp(i * st));
                             }
                         }
-                        dicmp = p.bottom.plugStart / (float)sideSmoothness;
-                        time = p.bottom.plugStart - dicmp;
+                        pieceStep = p.bottom.plugStart / sideSmoothness;
+                        time = p.bottom.plugStart - pieceStep;
                         for(int i = 0; i < sideSmoothness; i++) {
-                            points.Add(new Vector2((float) p.bottom.side.lerp(time).x, (float) p.bottom.side.lerp(time).y));
-                            time -= dicmp;
+                            points.Add(p.bottom.side.lerp(time));
+                            time -= pieceStep;
                         }
                     }
-                    points.Add(new Vector2((float) p.bottom.side.lerp(0).x, (float) p.bottom.side.lerp(0).y));
+                    points.Add(p.bottom.side.lerp(0));
 
                     if(p.right.plug != null) {
-                        dicmp = (1 - p.right.plugEnd) / (float)sideSmoothness;
-                        float time = 1 - dicmp;
+                        pieceStep = (1 - p.right.plugEnd) / sideSmoothness;
+                        float time = 1 - pieceStep;
                         for(int i = 0; i < sideSmoothness; i++) {
                             points.Add(p.right.side.lerp(time));
-                            time -= dicmp;
+                            time -= pieceStep;
                         }
                         for(int i = plugsmooth; i >= 0; i--) {
                             if(i == plugsmoothM) {
                         Vector2 npv = p.right.plug.lerp(i * st);
-                                old_points_to_shift.Add(new Vector3(npv.x, npv.y));
+                                connectors.Add(new Vector3(npv.x, npv.y));
                                 points.Add(npv);
                             }else {
                                 points.Add(p.right.plug.lerp(i * st));
                             }
                         }
-                        dicmp = p.right.plugStart / (float)sideSmoothness;
-                        time = p.right.plugStart - dicmp;
+                        pieceStep = p.right.plugStart / sideSmoothness;
+                        time = p.right.plugStart - pieceStep;
                         for(int i = 0; i < sideSmoothness; i++) {
                             points.Add(p.right.side.lerp(time));
-                            time -= dicmp;
+                            time -= pieceStep;
                         }
                     }
                     points.Add(p.right.side.lerp(0));
 
                     if(p.top.plug != null) {
-                        dicmp = p.top.plugStart / (float)sideSmoothness;
-                        float time = dicmp;
+                        pieceStep = p.top.plugStart / sideSmoothness;
+                        float time = pieceStep;
                         for(int i = 0; i < sideSmoothness; i++) {
                             points.Add(p.top.side.lerp(time));
-                            time += dicmp;
+                            time += pieceStep;
                         }
 
                         for(int i = 0; i <= plugsmooth; i++) {
                             if(i == plugsmoothM) {
                             Vector2 npv = p.top.plug.lerp(i * st);
-                                old_points_to_shift.Add(new Vector3(npv.x, npv.y));
+                                connectors.Add(new Vector3(npv.x, npv.y));
                                 points.Add(npv);
                             }else {
                                 points.Add(p.top.plug.lerp(i * st));
                             }
                         }
-                        dicmp = (1 - p.top.plugEnd) / (float)sideSmoothness;
-                        time = p.top.plugEnd + dicmp;
+                        pieceStep = (1 - p.top.plugEnd) / sideSmoothness;
+                        time = p.top.plugEnd + pieceStep;
                         for(int i = 0; i < sideSmoothness; i++) {
                             points.Add(p.top.side.lerp(time));
-                            time += dicmp;
+                            time += pieceStep;
                         }
                     }
                     points.Add(p.top.side.lerp(1));
 
                     if(p.left.plug != null) {
-                        dicmp = p.left.plugStart / (float)sideSmoothness;
-                        float time = dicmp;
+                        pieceStep = p.left.plugStart / sideSmoothness;
+                        float time = pieceStep;
                         for(int i = 0; i < sideSmoothness; i++) {
                             points.Add(p.left.side.lerp(time));
-                            time += dicmp;
+                            time += pieceStep;
                         }
 
                         for(int i = 0; i <= plugsmooth; i++) {
                             if(i == plugsmoothM) {
                                 Vector2 npv = p.left.plug.lerp(i * st);
-                                old_points_to_shift.Add(new Vector3(npv.x, npv.y));
+                                connectors.Add(new Vector3(npv.x, npv.y));
                                 points.Add(npv);
                             }else {
                                 points.Add(p.left.plug.lerp(i * st));
                             }
                         }
-                        dicmp = (1 - p.left.plugEnd) / (float)sideSmoothness;
-                        time = p.left.plugEnd + dicmp;
+                        pieceStep = (1 - p.left.plugEnd) / sideSmoothness;
+                        time = p.left.plugEnd + pieceStep;
                         for(int i = 0; i < sideSmoothness; i++) {
                             points.Add(p.left.side.lerp(time));
-                            time += dicmp;
+                            time += pieceStep;
                         }
                     }
                     points.Add(p.left.side.lerp(1));
@@ -247,13 +247,13 @@ public class Preview3dPieceCreator : MonoBehaviour {
         //TESS INIT
         LibTessDotNet.Tess tess = new LibTessDotNet.Tess();
         ContourVertex[] vertices = new ContourVertex[points.Count];
-        int ind1 = 0;
-        foreach(var poin in points) {
-            vertices[ind1].Position = new LibTessDotNet.Vec3() {
-                X = poin.x,
-                    Y = poin.y
+        int index = 0;
+        foreach(var point in points) {
+            vertices[index].Position = new LibTessDotNet.Vec3() {
+                X = point.x,
+                    Y = point.y
             };
-            ind1++;
+            index++;
         }
         
         tess.AddContour(vertices);
@@ -347,9 +347,9 @@ public class Preview3dPieceCreator : MonoBehaviour {
             vertex.Add(new Vector3(tri.p2.x - refX, tri.p2.y - refY));
             // UVs use un-centred coordinates divided by the 3-unit grid size, so the centre piece
             // samples the middle third of the image.
-            uvs.Add(new Vector2(tri.p0.x / accuracy, tri.p0.y / step_width));
-            uvs.Add(new Vector2(tri.p1.x / accuracy, tri.p1.y / step_width));
-            uvs.Add(new Vector2(tri.p2.x / accuracy, tri.p2.y / step_width));
+            uvs.Add(new Vector2(tri.p0.x / gridWidth, tri.p0.y / gridHeight));
+            uvs.Add(new Vector2(tri.p1.x / gridWidth, tri.p1.y / gridHeight));
+            uvs.Add(new Vector2(tri.p2.x / gridWidth, tri.p2.y / gridHeight));
             tris.Add(x);
             tris.Add(x + 1);
             tris.Add(x + 2);
