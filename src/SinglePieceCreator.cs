@@ -237,16 +237,16 @@ public class SinglePieceCreator : MonoBehaviour
 		outline.Add(piece.left.side.lerp(1));
 
 		var t = new Tess();
-		var looptron = new ContourVertex[outline.Count];
+		var contour = new ContourVertex[outline.Count];
 		var ind = 0;
 		foreach(var point in outline) {
-			looptron[ind].Position = new Vec3() { X = point.x, Y = point.y };
+			contour[ind].Position = new Vec3() { X = point.x, Y = point.y };
 			++ind;
 		}
-		t.AddContour(looptron);
+		t.AddContour(contour);
 		// Polygons with size 3 yields triangles, read as index triples from Elements.
 		t.Tessellate(WindingRule.EvenOdd, ElementType.Polygons, 3);
-		var things = new List<Triangle>();
+		var triangles = new List<Triangle>();
 		for(var i = 0; i < t.ElementCount; ++i) {
 			var a = t.Elements[i * 3];
 			var b = t.Elements[i * 3 + 1];
@@ -255,7 +255,7 @@ public class SinglePieceCreator : MonoBehaviour
 			if(a == -1 || b == -1 || c == -1)
 				Debug.Log("Bad triangulation?");
 			else
-				things.Add(new Triangle(new Vector2(t.Vertices[a].Position.X, t.Vertices[a].Position.Y), new Vector2(t.Vertices[b].Position.X, t.Vertices[b].Position.Y), new Vector2(t.Vertices[c].Position.X, t.Vertices[c].Position.Y)));
+				triangles.Add(new Triangle(new Vector2(t.Vertices[a].Position.X, t.Vertices[a].Position.Y), new Vector2(t.Vertices[b].Position.X, t.Vertices[b].Position.Y), new Vector2(t.Vertices[c].Position.X, t.Vertices[c].Position.Y)));
 		}
 		var verts = new List<Vector3>();
 		var tris = new List<int>();
@@ -266,7 +266,7 @@ public class SinglePieceCreator : MonoBehaviour
 		float minY = float.MaxValue;
 		float maxX = float.MinValue;
 		float maxY = float.MinValue;
-		foreach(var tri in things) {
+		foreach(var tri in triangles) {
 			if(tri.p0.x < minX)
 				minX = tri.p0.x;
 			if(tri.p0.y < minY)
@@ -296,7 +296,7 @@ public class SinglePieceCreator : MonoBehaviour
 		minX += (maxX - minX) / 2;
 		minY += (maxY - minY) / 2;
 		int vind = 0;
-		foreach(var tri in things) {
+		foreach(var tri in triangles) {
 			verts.Add(new Vector3(tri.p0.x - minX, tri.p0.y - minY, 0));
 			verts.Add(new Vector3(tri.p1.x - minX, tri.p1.y - minY, 0));
 			verts.Add(new Vector3(tri.p2.x - minX, tri.p2.y - minY, 0));
