@@ -310,12 +310,12 @@ public class JigsawPieceCreator : MonoBehaviour
 		Camera.main.fieldOfView = -0.140f * Mathf.Pow(h, 2) + 8.854f * h - 2.806f + 2f;
 		cameraMovement.MaxFOV = Camera.main.fieldOfView;
 
-		JigsawGrid grid = new JigsawGrid((int)pieceWidth, (int)pieceHeight, w, h, rotation, displacement, seed);
+		JigsawGrid grid = new JigsawGrid(pieceWidth, pieceHeight, w, h, rotation, displacement, seed);
 
 		int smoothness = plugSmoothness;
 		// The plug sample at this index becomes the connector point; for smoothness 14 that is
 		// sample 7, at t = 0.5.
-		int midPoint = Mathf.RoundToInt ((float)smoothness / 2.0f);
+		int midPoint = Mathf.RoundToInt (smoothness / 2.0f);
 		float timeStep = 1f / smoothness;
 
 		float pieceStep = 0;
@@ -607,10 +607,9 @@ public class JigsawPieceCreator : MonoBehaviour
 			// A flat mesh gives a collider with no thickness, so it gets 0.1 depth to stay
 			// hittable by raycasts.
 			if(pieceDepth == 0) {
-				BoxCollider col = g.GetComponent<BoxCollider>();
-				col.size = new Vector3(col.size.x, col.size.y, 0.1f);
+				boxCollider.size = new Vector3(boxCollider.size.x, boxCollider.size.y, 0.1f);
 			}
-			pieces.Add (g.GetComponent<JigsawPieceGO> ());
+			pieces.Add (gScript);
 
 			for (int i = 0; i < connectors.Count; i++) {
 				Vector3 conn = connectors [i];
@@ -629,7 +628,7 @@ public class JigsawPieceCreator : MonoBehaviour
 
 
 		//Find matching plugs
-		DateTime a1 = DateTime.Now;
+		DateTime matchStart = DateTime.Now;
 		// Two plugs match when their world positions are within 0.001 squared distance, i.e. the
 		// two sides of one shared edge. This is O(n²) in plug count.
 		foreach (var plug in plugs) {
@@ -657,8 +656,8 @@ public class JigsawPieceCreator : MonoBehaviour
 			}
 			Debug.LogError("Unmatched plug");
 		}
-		DateTime b1 = DateTime.Now;
-		Debug.Log("Plug iteration took " + (b1 - a1).TotalMilliseconds + " ms");
+		DateTime matchEnd = DateTime.Now;
+		Debug.Log("Plug iteration took " + (matchEnd - matchStart).TotalMilliseconds + " ms");
 
 		// The loading stream is closed only after the structure is read, since partLoaded reads
 		// from it.
@@ -668,7 +667,7 @@ public class JigsawPieceCreator : MonoBehaviour
 			GameSettings.loadingStream.Close();
 			GameSettings.loadingStream = null;
 		} else {
-			ListExtensions.Shuffle(pieces);
+			pieces.Shuffle();
 
 			foreach (var piece in pieces) {
 				pieceTray.AddPiece(piece.transform, true);
