@@ -7,7 +7,7 @@ using System.Text;
 /// </summary>
 public class JigsawPackFile
 {
-	private const int HEADER = 1346849098;
+	public const int HEADER = 1346849098;
 
 	byte[] meta;
 	byte[] preview;

@@ -199,17 +199,17 @@ public class MenuSceneLogic : MonoBehaviour
 			return false;
 		}
 		
-		var verison = reader.ReadInt32();
+		var version = reader.ReadInt32();
 		
 		//Check for incompatible savegame version
-		if(verison > SAVE_VERSION)
+		if(version > SAVE_VERSION)
 		{
 			Debug.LogError("Save version too high!");
 			GameSettings.loadingStream.Close();
 			return false;
 		}
 		
-		GameSettings.Load (reader, verison);
+		GameSettings.Load (reader, version);
 		return true;
 	}
 	

@@ -19,7 +19,7 @@ public class TestCrypt : MonoBehaviour
 		BinaryWriter bw = new BinaryWriter(pack);
 		// Layout: a fixed header int, then three int lengths, then the three blobs in the same
 		// order.
-		bw.Write(1346849098);
+		bw.Write(JigsawPackFile.HEADER);
 		bw.Write(metaEnc.Length);
 		bw.Write(previewEnc.Length);
 		bw.Write(payloadEnc.Length);
