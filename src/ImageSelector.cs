@@ -35,7 +35,7 @@ public class ImageSelector : MonoBehaviour {
 	public void setThumbs(byte[][] thumbnails) {
 		Selectors = new List<Transform>();
 		
-		float offset = 0;
+		int offset = 0;
 		
 		foreach(byte[] thumb in thumbnails) {
 			Transform g = (Transform)GameObject.Instantiate(QuadPrefab);
@@ -47,7 +47,7 @@ public class ImageSelector : MonoBehaviour {
 			g.localPosition = new Vector3((offset + 4) * 5, 0);
 			SelectorQuad q = g.GetComponent<SelectorQuad>();
 			q.SetRaw(thumb, string.Empty, string.Empty);
-			q.index = (int)offset;
+			q.index = offset;
 			q.onClick(onImageClick);
 			
 			Selectors.Add(g);
